@@ -1,0 +1,11 @@
+public class Map1 : GameOrganizer
+{
+    public override void SetupGame()
+    {
+        base.SetupGame();
+    }
+    public override void LateSetupGame()
+    {
+        base.SetupGame();
+    }
+}
