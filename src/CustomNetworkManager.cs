@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Mirror;
+using Steamworks;
 using UnityEngine.SceneManagement;
 using UnityEngine;
 
@@ -29,6 +30,9 @@ public class CustomNetworkManager : NetworkManager
         }
 
          NetworkRoomPlayerLobby player = conn.identity.GetComponent<NetworkRoomPlayerLobby>();
+         // The Steam transport knows the user on each connection: the host's own is the local Steam user, a remote
+         // connection's address is its user's Steam ID.
+         if (player != null) { player.SetSteamId(player.isLocalPlayer ? SteamUser.GetSteamID().m_SteamID : ulong.Parse(conn.address)); }
     }
 
     public void NotifyPlayersOfReadyState()
