@@ -6,6 +6,6 @@ public class Map1 : GameOrganizer
     }
     public override void LateSetupGame()
     {
-        base.SetupGame();
+        base.LateSetupGame();
     }
 }

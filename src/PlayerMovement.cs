@@ -63,7 +63,7 @@ public class PlayerMovement : NetworkBehaviour
             if (canMovePrio <= prio)
             {
                 canMove = value;
-                canMovePrio = prio;
+                canMovePrio = value ? 0 : prio; // giving movement back frees it for any lock
             }
         }
         else
