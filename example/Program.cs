@@ -19,7 +19,7 @@ public static class Program
         {
             if (line.Trim().Length == 0) { continue; }
             try { Do(game, line.Split(' ', StringSplitOptions.RemoveEmptyEntries)); }
-            catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException || e is InvalidCastException)
+            catch (Exception e) when (e is ArgumentException || e is FormatException || e is OverflowException || e is IndexOutOfRangeException || e is InvalidCastException)
             {
                 Console.WriteLine($"bad line '{line}': {e.Message}");
             }

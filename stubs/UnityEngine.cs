@@ -66,7 +66,7 @@ namespace UnityEngine
             }
         }
 
-        static bool IsList(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
+        internal static bool IsList(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
 
         static void CopyFields(Component from, Component to, Dictionary<Object, Object> map)
         {
@@ -94,7 +94,7 @@ namespace UnityEngine
         {
             if (!(obj is GameObject go) || go.destroyed) { return; }
             go.transform.parent = null;
-            foreach (var t in go.transform.GetComponentsInChildren()) { t.gameObject.destroyed = true; }
+            foreach (var t in go.transform.Subtree()) { t.gameObject.destroyed = true; }
             Engine.Refresh(go);
             Engine.objects.RemoveAll(o => o.destroyed);
         }
@@ -105,7 +105,7 @@ namespace UnityEngine
     public class GameObject : Object
     {
         public string tag = "Untagged";
-        public bool activeSelf = true;
+        public bool activeSelf { get; internal set; } = true;
         internal bool kept;
         internal readonly List<Component> components = new List<Component>();
         public Transform transform { get; }
@@ -137,7 +137,7 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component, new()
         {
             var c = new T();
-            foreach (var f in SerializedFields(typeof(T)).Where(f => f.GetValue(c) == null && !typeof(Object).IsAssignableFrom(f.FieldType) && f.FieldType != typeof(string)))
+            foreach (var f in SerializedFields(typeof(T)).Where(f => f.GetValue(c) == null && (f.FieldType.IsArray || IsList(f.FieldType))))
             {
                 f.SetValue(c, f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Activator.CreateInstance(f.FieldType));
             }
@@ -224,7 +224,7 @@ namespace UnityEngine
 
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
-        internal IEnumerable<Transform> GetComponentsInChildren() { return children.SelectMany(c => c.GetComponentsInChildren()).Prepend(this); }
+        internal IEnumerable<Transform> Subtree() { return children.SelectMany(c => c.Subtree()).Prepend(this); }
 
         float Yaw { get { return (parent == null ? 0 : parent.Yaw) + localEulerAngles.y; } }
 
@@ -272,6 +272,7 @@ namespace UnityEngine
             foreach (var c in go.components.ToList())
             {
                 if (on && !c.awake) { c.awake = true; c.Send("Awake"); }
+                if (!on && c is MonoBehaviour m) { coroutines.RemoveAll(r => r.owner == m); }
                 if (c is Behaviour b && b.isOn != (on && b.enabled))
                 {
                     b.isOn = !b.isOn;
@@ -303,6 +304,7 @@ namespace UnityEngine
         }
 
         // One frame: Start, FixedUpdate, the physics step, Update, coroutines, LateUpdate, then the network's updates.
+        // A coroutine ends when its object goes inactive or is destroyed.
         public static void Frame()
         {
             Time.frame++;
@@ -312,9 +314,7 @@ namespace UnityEngine
             Broadcast("Update");
             foreach (var c in coroutines.ToList())
             {
-                coroutines.Remove(c);
-                if (!c.owner.gameObject.activeInHierarchy) { continue; }
-                if (Time.frame < c.frame || Time.timeAsDouble < c.time) { coroutines.Add(c); continue; }
+                if (Time.frame < c.frame || Time.timeAsDouble < c.time || !coroutines.Remove(c)) { continue; }
                 try { if (c.routine.MoveNext()) { coroutines.Add(Wait(c.owner, c.routine)); } }
                 catch (Exception e) { Debug.LogError(e); }
             }

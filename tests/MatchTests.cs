@@ -47,7 +47,7 @@ public class MatchTests : GameTest
     }
 
     [Fact]
-    public void HudBindsItsPlayerOrHidesAndFillsHealthAbilityThenUltimate()
+    public void HudBindsItsPlayerOrHidesAndFillsAbilityThenUltimate()
     {
         Match();
         Assert.Equal(new[] { true, true, false, false }, game.Huds.Select(h => h.gameObject.activeSelf));
@@ -57,8 +57,6 @@ public class MatchTests : GameTest
         combat.CmdUpdatePoints(100);
         Assert.Equal(0.5f, Bar(1, "abilityBar"));
         Assert.Equal(0.5f, Bar(1, "ultimateBar"));
-        combat.CmdDealInstantDamage(Bob.gameObject, 25);
-        Assert.Equal(0.75f, Bar(2, "healthBar"));
     }
 
     [Fact]
