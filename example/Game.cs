@@ -15,15 +15,15 @@ using UnityEngine.UI;
 
 public class Game
 {
-    public readonly GameObject Prefabs = new GameObject("Prefabs");
-    public GameObject DefaultPlayerPrefab, RoomPlayerPrefab, DuckPrefab;
-    public Character[] Characters;
+    readonly GameObject Prefabs = new GameObject("Prefabs");
+    readonly GameObject DefaultPlayerPrefab, RoomPlayerPrefab, DuckPrefab;
+    readonly Character[] Characters;
     public GameObject Ball, TargetGroup;
     public readonly List<PlayerUI> Huds = new List<PlayerUI>();
     public Map1 Map;
     readonly Dictionary<int, (Vector3 at, double sent)> reports = new Dictionary<int, (Vector3, double)>();
 
-    public static CustomNetworkManager Manager { get { return (CustomNetworkManager)NetworkManager.singleton; } }
+    public static CustomNetworkManager Manager { get { return NetworkManager.singleton as CustomNetworkManager ?? throw new ArgumentException("no host yet"); } }
 
     // A fresh engine and network, with the prefabs kept under an inactive parent.
     public Game()
