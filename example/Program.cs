@@ -36,7 +36,7 @@ public static class Program
             case "join": game.Join(ulong.Parse(w[1]), w[2]); break;
             case "select": Game.RoomPlayer(n(1)).CmdSelectButton(n(2)); break;
             case "ready": Game.RoomPlayer(n(1)).ReadyUp(); break;
-            case "start": Game.RoomPlayer(n(1)).CmdStartGame(); break;
+            case "start": Game.RoomPlayer(n(1)).CmdStartGame(); Console.WriteLine("scene " + SceneManager.GetActiveScene().name); break;
             case "leave": Game.Manager.Disconnect(Game.Player(n(1)).connectionToClient); break;
             case "wait": game.Run(f(1)); return;
             case "show": Show(game); return;
