@@ -21,7 +21,7 @@ namespace UnityEngine
         // The body is moved there at the next physics step.
         public void MovePosition(Vector3 position) { target = position; }
 
-        internal void Simulate()
+        internal void Simulate(List<Collider> grounds)
         {
             Vector3 from = target ?? transform.position, to = from;
             target = null;
@@ -31,7 +31,7 @@ namespace UnityEngine
                 to = from + velocity * Time.deltaTime;
                 var own = GetComponent<BoxCollider>();
                 float half = own == null ? 0 : own.size.y / 2;
-                foreach (var ground in Physics.Colliders().Where(c => !c.isTrigger && c.Body == null))
+                foreach (var ground in grounds)
                 {
                     float top = ground.Min.y + ground.size.y;
                     if (velocity.y <= 0 && from.y >= top && to.y - half < top && Math.Abs(to.x - ground.transform.position.x) * 2 < ground.size.x + (own?.size.x ?? 0)
@@ -116,8 +116,9 @@ namespace UnityEngine
         // needs a body on one side and never two colliders of the same body; a switched-off collider drops its pairs.
         internal static void Simulate()
         {
-            foreach (var rb in Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<Rigidbody>()).ToList()) { rb.Simulate(); }
             var colliders = Colliders().ToList();
+            var grounds = colliders.Where(c => !c.isTrigger && c.Body == null).ToList();
+            foreach (var rb in Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<Rigidbody>()).ToList()) { rb.Simulate(grounds); }
             var now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < colliders.Count; i++)
             {
