@@ -100,7 +100,6 @@ public class Game
         damage.maxHealth = 100;
         Serialized.Set(damage, "currentHealth", 100f);
         var combat = go.AddComponent<DuckCombat>();
-        Serialized.Set(combat, "dashSpeed", 0.25f);
         foreach (var name in new[] { "still", "side" })
         {
             var attack = Make(name + " Attack", go.transform, false);

@@ -57,7 +57,7 @@ public class Ball : NetworkBehaviour
         {
             Vector3 tmp = new Vector3(transform.position.x, maxHeight - 5, transform.position.z);
             rb.velocity = new Vector3(rb.velocity.x, -rb.velocity.y, rb.velocity.z);
-            Vector3 newPos = Camera.main.ScreenToWorldPoint(tmp);
+            Vector3 newPos = tmp;
             RpcTeleport(newPos);
         }
     }

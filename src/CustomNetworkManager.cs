@@ -18,14 +18,15 @@ public class CustomNetworkManager : NetworkManager
 
     public override void OnServerAddPlayer(NetworkConnection conn)
     {
-        // The base call adds the default player. In the lobby scene that player is then replaced
-        // by a room player.
+        // The base call adds the default player. In the lobby scene that player is then destroyed
+        // and replaced by a room player.
         base.OnServerAddPlayer(conn);
 
         if (SceneManager.GetActiveScene().name == "Character Select") {
 
 
             NetworkRoomPlayerLobby roomPlayerInstance = Instantiate(roomPlayerPrefab);
+            NetworkServer.Destroy(conn.identity.gameObject);
             NetworkServer.ReplacePlayerForConnection(conn, roomPlayerInstance.gameObject, false);
         }
 

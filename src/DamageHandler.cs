@@ -32,10 +32,9 @@ public class DamageHandler : NetworkBehaviour, IDamageable
     }
 
     [ClientRpc]
-    private void RpcTakeDamage(float dmg)
+    private void RpcTakeDamage(float health)
     {
-        currentHealth = currentHealth - dmg;
-        playerUI.UpdateHealthUI(currentHealth);
+        playerUI.UpdateHealthUI(health);
     }
 
     public bool canAttack = true;
@@ -104,7 +103,8 @@ public class DamageHandler : NetworkBehaviour, IDamageable
     [Server]
     void IDamageable.TakeDamage(float dmg)
     {
-        RpcTakeDamage(dmg);
+        currentHealth = currentHealth - dmg;
+        RpcTakeDamage(currentHealth);
         Debug.Log("damage handler recieved damage request");
     }
 

@@ -44,8 +44,8 @@ public class NetworkRoomPlayerLobby : NetworkBehaviour
         camera = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<Camera>();
         canvas.worldCamera = camera;
 
-        // Previews are only built when the parent is empty. The instances keep the same order as
-        // characters, so one index serves both.
+        // Previews are only built when the parent is empty; otherwise its children are the previews. The
+        // instances keep the same order as characters, so one index serves both.
         if(characterPreviewParent.childCount == 0) {
 
             foreach (var character in characters)
@@ -56,6 +56,9 @@ public class NetworkRoomPlayerLobby : NetworkBehaviour
                 characterInstances.Add(ch);
 
             }
+        }
+        else {
+            for (int i = 0; i < characterPreviewParent.childCount; i++) { characterInstances.Add(characterPreviewParent.GetChild(i).gameObject); }
         }
 
         characterInstances[currentCharacterIndex].SetActive(true);
@@ -107,6 +110,7 @@ public class NetworkRoomPlayerLobby : NetworkBehaviour
         // SyncVar hook that resolves the Steam display name on each client when steamId changes.
         var cSteamId = new CSteamID(newSteamId);
         playerName = SteamFriends.GetFriendPersonaName(cSteamId);
+        playerNameUI.text = playerName;
 }
 
    

@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class PlayerAnimationHandler : NetworkBehaviour
 {
-    [SerializeReference] private Animator animator;
+    [SerializeField] private Animator animator;
     NetworkAnimator netAnimator;
 
     private void Awake()

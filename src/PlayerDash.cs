@@ -27,7 +27,7 @@ public class PlayerDash : MonoBehaviour
 
         while (Time.time < startTime + time)
         {
-            rb.MovePosition(new Vector3(transform.position.x + targetVector.x * speed, transform.position.y, transform.position.z));
+            rb.MovePosition(new Vector3(transform.position.x + targetVector.x * speed * Time.deltaTime, transform.position.y, transform.position.z));
 
             yield return null; // wait for the next frame
         }

@@ -45,9 +45,9 @@ public class PlayerUI : MonoBehaviour
     public void UpdatePointsUI(float points)
     {
         if (points <= playerCombat.maxPoints)
-        { abilityBar.fillAmount = points / playerCombat.maxPoints; }
+        { abilityBar.fillAmount = points / playerCombat.maxPoints; ultimateBar.fillAmount = 0; }
         else
-        { ultimateBar.fillAmount = (points - playerCombat.maxPoints) / playerCombat.maxUltPoints; }
+        { abilityBar.fillAmount = 1; ultimateBar.fillAmount = (points - playerCombat.maxPoints) / playerCombat.maxUltPoints; }
     }
 
     public void UpdateHealthUI(float health)

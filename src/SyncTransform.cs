@@ -26,7 +26,7 @@ public class SyncTransform : NetworkBehaviour
         #region lerping
         if (!hasAuthority)
         {
-            transform.position = Vector3.SmoothDamp(transform.position, oldPos, ref velocity, smoothTime);
+            transform.position = Vector3.SmoothDamp(transform.position, newPos, ref velocity, smoothTime);
         }
         #endregion
         if (!hasAuthority) { return; }

@@ -60,7 +60,7 @@ namespace UnityEngine
                 foreach (var f in type.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                 {
                     var t = f.FieldType;
-                    bool marked = f.IsPublic || f.IsDefined(typeof(SerializeField)) || f.IsDefined(typeof(SerializeReference));
+                    bool marked = f.IsPublic || f.IsDefined(typeof(SerializeField));
                     if (marked && !f.IsInitOnly && (t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || t.IsArray || IsList(t))) { yield return f; }
                 }
             }

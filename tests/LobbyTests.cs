@@ -35,6 +35,7 @@ public class LobbyTests : GameTest
         Assert.Equal(new[] { 1, 2, 3 }, Game.Manager.RoomPlayers.Select(p => p.playerNumber));
         Assert.Equal(1, X(Game.RoomPlayer(3)));
         Assert.False(Shown(Game.RoomPlayer(2), "ReadyButton") || Shown(Game.RoomPlayer(2), "characterSelectDisplay"));
+        Assert.Null(GameObject.Find("Player(Clone)"));
     }
 
     [Fact]
@@ -56,6 +57,9 @@ public class LobbyTests : GameTest
         bob.CmdSelectButton(-1);
         game.Run(0.02f);
         Assert.Equal("Drake False,True", Preview(bob));
+        var copy = Object.Instantiate(bob);
+        Game.Command(copy, "UpdatePreviewCharacter", 1, 0);
+        Assert.Equal("Duck True,False", Preview(copy));
     }
 
     [Fact]

@@ -55,8 +55,10 @@ public class MatchTests : GameTest
         combat.CmdUpdatePoints(50);
         Assert.Equal(0.5f, Bar(1, "abilityBar"));
         combat.CmdUpdatePoints(100);
-        Assert.Equal(0.5f, Bar(1, "abilityBar"));
+        Assert.Equal(1, Bar(1, "abilityBar"));
         Assert.Equal(0.5f, Bar(1, "ultimateBar"));
+        combat.CmdUpdatePoints(-60);
+        Assert.Equal(0, Bar(1, "ultimateBar"));
     }
 
     [Fact]
@@ -140,7 +142,7 @@ public class MatchTests : GameTest
         Assert.False(CanMove);
         Assert.True(Anim(Ann).GetBool("AttackSide"));
         game.Run(0.3f);
-        Assert.Equal(x - 2.5f, Ann.transform.position.x, 3);
+        Assert.Equal(x - 43 * 0.2f, Ann.transform.position.x, 3);
         Assert.True(CanMove);
         Assert.Equal(90, Health(Bob));
         Assert.False(Ann.GetComponent<Combat>().canAttack);
