@@ -83,7 +83,7 @@ namespace UnityEngine
         internal const float gravity = -9.81f;
         internal static readonly HashSet<(Collider, Collider)> pairs = new HashSet<(Collider, Collider)>();
 
-        internal static IEnumerable<Collider> Colliders()
+        internal static List<Collider> Colliders()
         {
             return Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<Collider>()).Where(c => c.enabled).ToList();
         }
@@ -116,7 +116,7 @@ namespace UnityEngine
         // needs a body on one side and never two colliders of the same body; a switched-off collider drops its pairs.
         internal static void Simulate()
         {
-            var colliders = Colliders().ToList();
+            var colliders = Colliders();
             var grounds = colliders.Where(c => !c.isTrigger && c.Body == null).ToList();
             foreach (var rb in Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<Rigidbody>()).ToList()) { rb.Simulate(grounds); }
             var now = new HashSet<(Collider, Collider)>();
