@@ -55,9 +55,8 @@ public class Ball : NetworkBehaviour
     {
         if (transform.position.y > maxHeight)
         {
-            Vector3 tmp = new Vector3(transform.position.x, maxHeight - 5, transform.position.z);
+            Vector3 newPos = new Vector3(transform.position.x, maxHeight - 5, transform.position.z);
             rb.velocity = new Vector3(rb.velocity.x, -rb.velocity.y, rb.velocity.z);
-            Vector3 newPos = tmp;
             RpcTeleport(newPos);
         }
     }
