@@ -102,9 +102,9 @@ public class CustomNetworkManager : NetworkManager
 
                 // Spawns the gameplay prefab picked in the lobby and carries over the name and
                 // number before the room player goes away.
-                var gameplayerInstance = Instantiate(RoomPlayers[i].GetComponent<NetworkRoomPlayerLobby>().SelectedCharacter().GetComponent<NetworkGamePlayer>());
+                var gameplayerInstance = Instantiate(RoomPlayers[i].SelectedCharacter().GetComponent<NetworkGamePlayer>());
                 gameplayerInstance.SetPlayerName(RoomPlayers[i].playerName);
-                gameplayerInstance.playerNum = RoomPlayers[i].GetComponent<NetworkRoomPlayerLobby>().playerNumber;
+                gameplayerInstance.playerNum = RoomPlayers[i].playerNumber;
 
 
                 NetworkServer.Destroy(conn.identity.gameObject);
