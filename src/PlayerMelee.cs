@@ -48,9 +48,9 @@ public class PlayerMelee : MonoBehaviour
 
     private void DealDamage(GameObject player)
     {
-        combat.CmdDealInstantDamage(player.gameObject, damage);
-        combat.CmdSetStatusEffect(player.gameObject, effect, effectDuration);
-        combat.CmdKnockback(player.gameObject, knockback, direction);
+        combat.CmdDealInstantDamage(player, damage);
+        combat.CmdSetStatusEffect(player, effect, effectDuration);
+        combat.CmdKnockback(player, knockback, direction);
 
         combat.CmdUpdatePoints(damage);
     }
