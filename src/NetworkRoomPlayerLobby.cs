@@ -205,7 +205,7 @@ public class NetworkRoomPlayerLobby : NetworkBehaviour
     {
         // Hides the old preview before showing the new one. Both values must be valid indices into
         // characterInstances.
-        characterInstances[oldValue].SetActive(false); ;
+        characterInstances[oldValue].SetActive(false);
         characterInstances[newValue].SetActive(true);
 
         characterNameText.text = characters[newValue].CharacterName;
